@@ -209,6 +209,35 @@ public partial class UTL_RPT5 : System.Web.UI.Page, System.Web.SessionState.IReq
         xyDiagram.AxisY.Title.Font = font;
     }
 
+    /// <summary>
+    /// 加入一條線: 每列一點, 參數欄為X, 數值欄為Y
+    /// </summary>
+    /// <param name="control">目標</param>
+    /// <param name="seriesName"></param>
+    /// <param name="viewType"></param>
+    /// <param name="table"></param>
+    /// <param name="argumentColumn"></param>
+    /// <param name="valueColumn"></param>
+    public Series DrawChart(DevExpress.XtraCharts.Web.WebChartControl control, string seriesName, ViewType viewType, DataTable table, string argumentColumn, string valueColumn)
+    {
+        Series series = new Series(seriesName, viewType);
+        foreach (DataRow row in table.Rows)
+        {
+            series.Points.Add(new SeriesPoint(row[argumentColumn].ToString(), Convert.ToDouble(row[valueColumn])));
+        }
+        control.Series.Add(series);
+        return series;
+    }
+    /// <summary>
+    /// 加入一條以圓點標示的線
+    /// </summary>
+    public void DrawChart2Circle(DevExpress.XtraCharts.Web.WebChartControl control, string seriesName, ViewType viewType, DataTable table, string argumentColumn, string valueColumn)
+    {
+        LineSeriesView view = (LineSeriesView)DrawChart(control, seriesName, viewType, table, argumentColumn, valueColumn).View;
+        view.MarkerVisibility = DevExpress.Utils.DefaultBoolean.True;
+        view.LineMarkerOptions.Kind = MarkerKind.Circle;
+    }
+
     public void GetTimeRptDate(string beg_date, string end_date, String KIND, string COMNO, DataView dvRPT2TIME)
     {
         WebChartControl1.Series.Clear();
@@ -582,12 +611,13 @@ public partial class UTL_RPT5 : System.Web.UI.Page, System.Web.SessionState.IReq
 
         }
 
-
+        PerformShowLabelsAction();
 
     }
 
     public void ClearTimeRptDate()
     {
+        WebChartControl1.Series.Clear();
     }
 
     protected void Page_Load(object sender, EventArgs e)
