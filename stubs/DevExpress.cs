@@ -26,6 +26,14 @@ namespace DevExpress.Web.ASPxEditors
     public class ASPxComboBox : DropDownList
     {
         public bool ReadOnly { get; set; }
+
+        // Mono's DropDownList marks a disabled list by its class alone: the browser is told too.
+        protected override void AddAttributesToRender(HtmlTextWriter writer)
+        {
+            base.AddAttributesToRender(writer);
+            if (!IsEnabled)
+                writer.AddAttribute(HtmlTextWriterAttribute.Disabled, "disabled");
+        }
     }
 
     public class ASPxCheckBox : CheckBox { }

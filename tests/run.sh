@@ -47,7 +47,8 @@ post() {
     local name kv args=(--data-urlencode "__EVENTTARGET=$1" --data-urlencode "__EVENTARGUMENT="
         --data-urlencode "__VIEWSTATE=$(hidden __VIEWSTATE)" --data-urlencode "__EVENTVALIDATION=$(hidden __EVENTVALIDATION)")
     local -A fields
-    for name in cbNO_STORE cbCOMNO cbKIND cbZoom deBEGDT deENDDT; do fields[$name]=$(field $name); done
+    for name in cbCOMNO cbKIND cbZoom deBEGDT deENDDT; do fields[$name]=$(field $name); done
+    grep -q 'id="cbNO_STORE"[^>]*disabled' <<< "$page" || fields[cbNO_STORE]=$(field cbNO_STORE)
     grep -q 'name="cbShowLabels" checked' <<< "$page" && fields[cbShowLabels]=on
     for kv in "${@:2}"; do fields[${kv%%=*}]=${kv#*=}; done
     for name in "${!fields[@]}"; do [ -n "${fields[$name]}" ] && args+=(--data-urlencode "$name=${fields[$name]}"); done
@@ -71,6 +72,7 @@ alert() { echo "alert('$1');"; }
 open hq
 for store in "0000; 總部" "0001; 台北店" "0002; 台中店" "98; 全部門市依門市"; do check "open hq" "<option value=\"$store\">"; done
 check "open hq" '<option selected="selected" value="99; 全部門市">'
+check "open hq" 'id="cbNO_STORE" title="請從過濾條件來選取門市" class="aspNetDisabled" disabled="disabled"'
 check "open hq" "value=\"$today\" name=\"deBEGDT\""
 check "open hq" "value=\"$today\" name=\"deENDDT\""
 check "open hq" "<h2>時段業績</h2>"
@@ -84,6 +86,7 @@ open s1
 check "open store" '<option selected="selected" value="0001; 台北店">'
 check_not "open store" '台中店'
 check_not "open store" '全部門市'
+check_not "open store" 'disabled'
 check "open store" "$(series 01號收銀機 10:00 350)"
 check "open store" "$(series 日均 11:00 325)"
 
@@ -104,6 +107,11 @@ check "query" "$(series 02號收銀機 11:00 300)"
 check_not "query" "alert("
 post "" btnQUERY=查詢 deBEGDT=2000-01-01 deENDDT=2000-01-02
 check "query with no sales" "$(alert 無業績)"
+# As HQ, the query leaves the HQ out of cbNO_STORE and draws its first store.
+open hq
+post "" btnQUERY=查詢
+check_not "query hq" 'value="0000">'
+check "query hq" "$(series 01號收銀機 10:00 350)"
 
 # Store: 98 draws one line per store by name, and the average over stores marked by circles, with axis titles.
 open hq
