@@ -22,7 +22,7 @@ namespace Stubs
         readonly SqliteCommand inner = new SqliteCommand();
         string text;
 
-        public static string ToSqlite(string sql)
+        static string ToSqlite(string sql)
         {
             sql = Regex.Replace(sql, @"\bdbo\.", "", RegexOptions.IgnoreCase);
             return Regex.Replace(sql, @"(?<='\s*)\+|\+(?=\s*')", "||");
