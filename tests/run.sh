@@ -95,7 +95,7 @@ open hq "?COMNO=0002"
 check "open ?COMNO=" '<option selected="selected" value="0002; 台中店">'
 check "open ?COMNO=" "$(series 01號收銀機 10:00 500)"
 
-# Query: the two date alerts, then the chart of cbNO_STORE's store over the dates.
+# Query: the two date alerts, then the chart of the chosen store over the dates.
 open s1
 post "" btnQUERY=查詢 deENDDT=$(date -d yesterday +%F)
 check "query end before begin" "$(alert "查詢區間 日期迄天 不可小於 日期起天")"
@@ -107,11 +107,14 @@ check "query" "$(series 02號收銀機 11:00 300)"
 check_not "query" "alert("
 post "" btnQUERY=查詢 deBEGDT=2000-01-01 deENDDT=2000-01-02
 check "query with no sales" "$(alert 無業績)"
-# As HQ, the query leaves the HQ out of cbNO_STORE and draws its first store.
+# As HQ, the query leaves the HQ out of cbNO_STORE and draws the store chosen in cbCOMNO: 99 all stores, or one store.
 open hq
 post "" btnQUERY=查詢
 check_not "query hq" 'value="0000">'
-check "query hq" "$(series 01號收銀機 10:00 350)"
+check "query hq" "$(series 所有門市彙總 10:00 850 11:00 300)"
+post "" btnQUERY=查詢 "cbCOMNO=0002; 台中店"
+check "query hq store" "$(series 01號收銀機 10:00 500)"
+check_not "query hq store" "02號收銀機"
 
 # Store: 98 draws one line per store by name, and the average over stores marked by circles, with axis titles.
 open hq

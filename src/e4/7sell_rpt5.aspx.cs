@@ -811,7 +811,7 @@ public partial class UTL_RPT5 : System.Web.UI.Page, System.Web.SessionState.IReq
         SqlDataSource2.SelectParameters.Add("BEGDT", this.deBEGDT.Text);
         SqlDataSource2.SelectParameters.Add("ENDDT", this.deENDDT.Text);
 
-        varNO_STORE = cbNO_STORE.Text;
+        varNO_STORE = cbCOMNO.Text;
         {
             string[] strSplit = varNO_STORE.Split(';');
             varNO_STORE = strSplit[0].Trim();
