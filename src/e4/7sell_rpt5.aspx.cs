@@ -339,15 +339,7 @@ public partial class UTL_RPT5 : System.Web.UI.Page, System.Web.SessionState.IReq
                     dvECR_NO = dvRPT2TIME;
                     dvECR_NO.RowFilter = " comcode='" + COMNO + @"' AND ecr_no='" + pOSA10List[i] + @"'";
 
-                    DataTable dtRPT2TIME = new DataTable();
-                    dtRPT2TIME.Columns.Add("comcode", typeof(string));
-                    dtRPT2TIME.Columns.Add("ecr_no", typeof(string));
-                    dtRPT2TIME.Columns.Add("f", typeof(string));
-                    dtRPT2TIME.Columns.Add("f_memo", typeof(string));
-                    dtRPT2TIME.Columns.Add("QTY", typeof(int));
-                    dtRPT2TIME.Columns.Add("AMOUNT", typeof(int));
-                    dtRPT2TIME.Columns.Add("AVG", typeof(int));
-                    dtRPT2TIME = dvECR_NO.ToTable();
+                    DataTable dtRPT2TIME = dvECR_NO.ToTable();
 
 
                     if (KIND == "金額")
@@ -380,15 +372,7 @@ public partial class UTL_RPT5 : System.Web.UI.Page, System.Web.SessionState.IReq
                     dvEcr_noRPT2TIME = dvRPT2TIME;
                     dvEcr_noRPT2TIME.RowFilter = " comcode='" + COMNO + @"' AND ecr_no='99'";
 
-                    DataTable dtEcr_noRPT2TIME = new DataTable();
-                    dtEcr_noRPT2TIME.Columns.Add("comcode", typeof(string));
-                    dtEcr_noRPT2TIME.Columns.Add("ecr_no", typeof(string));
-                    dtEcr_noRPT2TIME.Columns.Add("f", typeof(string));
-                    dtEcr_noRPT2TIME.Columns.Add("f_memo", typeof(string));
-                    dtEcr_noRPT2TIME.Columns.Add("QTY", typeof(int));
-                    dtEcr_noRPT2TIME.Columns.Add("AMOUNT", typeof(int));
-                    dtEcr_noRPT2TIME.Columns.Add("AVG", typeof(int));
-                    dtEcr_noRPT2TIME = dvEcr_noRPT2TIME.ToTable();
+                    DataTable dtEcr_noRPT2TIME = dvEcr_noRPT2TIME.ToTable();
 
                     DrawChart2Circle(WebChartControl1, "時段平均金額", ViewType.Line, dtEcr_noRPT2TIME, "f_memo", "AMOUNT");
 
@@ -399,15 +383,7 @@ public partial class UTL_RPT5 : System.Web.UI.Page, System.Web.SessionState.IReq
                     dvEcr_noRPT2TIME = dvRPT2TIME;
                     dvEcr_noRPT2TIME.RowFilter = " comcode='" + COMNO + @"' AND ecr_no='98'";
 
-                    DataTable dtEcr_noRPT2TIME = new DataTable();
-                    dtEcr_noRPT2TIME.Columns.Add("comcode", typeof(string));
-                    dtEcr_noRPT2TIME.Columns.Add("ecr_no", typeof(string));
-                    dtEcr_noRPT2TIME.Columns.Add("f", typeof(string));
-                    dtEcr_noRPT2TIME.Columns.Add("f_memo", typeof(string));
-                    dtEcr_noRPT2TIME.Columns.Add("QTY", typeof(int));
-                    dtEcr_noRPT2TIME.Columns.Add("AMOUNT", typeof(int));
-                    dtEcr_noRPT2TIME.Columns.Add("AVG", typeof(int));
-                    dtEcr_noRPT2TIME = dvEcr_noRPT2TIME.ToTable();
+                    DataTable dtEcr_noRPT2TIME = dvEcr_noRPT2TIME.ToTable();
 
                     DrawChart2Circle(WebChartControl1, "時段平均客數", ViewType.Line, dtEcr_noRPT2TIME, "f_memo", "QTY");
                 }
@@ -417,15 +393,7 @@ public partial class UTL_RPT5 : System.Web.UI.Page, System.Web.SessionState.IReq
                     dvEcr_noRPT2TIME = dvRPT2TIME;
                     dvEcr_noRPT2TIME.RowFilter = " comcode='" + COMNO + @"' AND ecr_no='97'";
 
-                    DataTable dtEcr_noRPT2TIME = new DataTable();
-                    dtEcr_noRPT2TIME.Columns.Add("comcode", typeof(string));
-                    dtEcr_noRPT2TIME.Columns.Add("ecr_no", typeof(string));
-                    dtEcr_noRPT2TIME.Columns.Add("f", typeof(string));
-                    dtEcr_noRPT2TIME.Columns.Add("f_memo", typeof(string));
-                    dtEcr_noRPT2TIME.Columns.Add("QTY", typeof(int));
-                    dtEcr_noRPT2TIME.Columns.Add("AMOUNT", typeof(int));
-                    dtEcr_noRPT2TIME.Columns.Add("AVG", typeof(int));
-                    dtEcr_noRPT2TIME = dvEcr_noRPT2TIME.ToTable();
+                    DataTable dtEcr_noRPT2TIME = dvEcr_noRPT2TIME.ToTable();
 
                     DrawChart2Circle(WebChartControl1, "時段平均客單", ViewType.Line, dtEcr_noRPT2TIME, "f_memo", "AVG");
                 }
@@ -538,25 +506,9 @@ public partial class UTL_RPT5 : System.Web.UI.Page, System.Web.SessionState.IReq
                     dvECR_NO = dvRPT2TIME;
                     dvECR_NO.RowFilter = " comcode='" + COMNO + @"' AND ecr_no='" + pOSA10List[i] + @"'";
 
-                    DataTable dtRPT2TIME = new DataTable();
-                    dtRPT2TIME.Columns.Add("comcode", typeof(string));
-                    dtRPT2TIME.Columns.Add("ecr_no", typeof(string));
-                    dtRPT2TIME.Columns.Add("f", typeof(string));
-                    dtRPT2TIME.Columns.Add("f_memo", typeof(string));
-                    dtRPT2TIME.Columns.Add("QTY", typeof(int));
-                    dtRPT2TIME.Columns.Add("AMOUNT", typeof(int));
-                    dtRPT2TIME.Columns.Add("AVG", typeof(int));
-                    dtRPT2TIME = dvECR_NO.ToTable();
+                    DataTable dtRPT2TIME = dvECR_NO.ToTable();
 
-                    DataTable dtRPT2TIME2 = new DataTable();
-                    dtRPT2TIME2.Columns.Add("comcode", typeof(string));
-                    dtRPT2TIME2.Columns.Add("ecr_no", typeof(string));
-                    dtRPT2TIME2.Columns.Add("f", typeof(string));
-                    dtRPT2TIME2.Columns.Add("f_memo", typeof(string));
-                    dtRPT2TIME2.Columns.Add("QTY", typeof(int));
-                    dtRPT2TIME2.Columns.Add("AMOUNT", typeof(int));
-                    dtRPT2TIME2.Columns.Add("AVG", typeof(int));
-                    dtRPT2TIME2 = dvECR_NO.ToTable();
+                    DataTable dtRPT2TIME2 = dvECR_NO.ToTable();
 
                     foreach (DataRow dr2 in dtRPT2TIME2.Rows)
                     {
