@@ -707,7 +707,7 @@ public partial class UTL_RPT5 : System.Web.UI.Page, System.Web.SessionState.IReq
                 DataView dv = new DataView();
                 dv = (DataView)SqlDataSource2.Select(DataSourceSelectArguments.Empty);
 
-                GetTimeRptDate(this.deBEGDT.Text, this.deENDDT.Text, cbKIND.Text.ToString(), varNO_STORE, dv);
+                GetTimeRptDate(this.deBEGDT.Text, this.deENDDT.Text, cbKIND.Text, varNO_STORE, dv);
             }
 
             return;
@@ -780,7 +780,7 @@ public partial class UTL_RPT5 : System.Web.UI.Page, System.Web.SessionState.IReq
             DataView dv = new DataView();
             dv = (DataView)SqlDataSource2.Select(DataSourceSelectArguments.Empty);
 
-            GetTimeRptDate(this.deBEGDT.Text, this.deENDDT.Text, cbKIND.Text.ToString(), varNO_STORE, dv);
+            GetTimeRptDate(this.deBEGDT.Text, this.deENDDT.Text, cbKIND.Text, varNO_STORE, dv);
         }
     }
 
@@ -840,7 +840,7 @@ public partial class UTL_RPT5 : System.Web.UI.Page, System.Web.SessionState.IReq
             DataView dv = new DataView();
             dv = (DataView)SqlDataSource2.Select(DataSourceSelectArguments.Empty);
 
-            GetTimeRptDate(this.deBEGDT.Text, this.deENDDT.Text, cbKIND.Text.ToString(), varNO_STORE, dv);
+            GetTimeRptDate(this.deBEGDT.Text, this.deENDDT.Text, cbKIND.Text, varNO_STORE, dv);
         }
     }
 
@@ -888,7 +888,7 @@ public partial class UTL_RPT5 : System.Web.UI.Page, System.Web.SessionState.IReq
             DataView dv = new DataView();
             dv = (DataView)SqlDataSource2.Select(DataSourceSelectArguments.Empty);
 
-            GetTimeRptDate(this.deBEGDT.Text, this.deENDDT.Text, cbKIND.Text.ToString(), varNO_STORE, dv);
+            GetTimeRptDate(this.deBEGDT.Text, this.deENDDT.Text, cbKIND.Text, varNO_STORE, dv);
         }
     }
 
@@ -935,7 +935,7 @@ public partial class UTL_RPT5 : System.Web.UI.Page, System.Web.SessionState.IReq
 
             DataView dv = (DataView)SqlDataSource2.Select(DataSourceSelectArguments.Empty);
 
-            GetTimeRptDate(this.deBEGDT.Text, this.deENDDT.Text, cbKIND.Text.ToString(), varNO_STORE, dv);
+            GetTimeRptDate(this.deBEGDT.Text, this.deENDDT.Text, cbKIND.Text, varNO_STORE, dv);
         }
     }
 
@@ -983,7 +983,7 @@ public partial class UTL_RPT5 : System.Web.UI.Page, System.Web.SessionState.IReq
             DataView dv = new DataView();
             dv = (DataView)SqlDataSource2.Select(DataSourceSelectArguments.Empty);
 
-            GetTimeRptDate(this.deBEGDT.Text, this.deENDDT.Text, cbKIND.Text.ToString(), varNO_STORE, dv);
+            GetTimeRptDate(this.deBEGDT.Text, this.deENDDT.Text, cbKIND.Text, varNO_STORE, dv);
         }
     }
 
