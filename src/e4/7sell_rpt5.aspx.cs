@@ -496,12 +496,8 @@ public partial class UTL_RPT5 : System.Web.UI.Page, System.Web.SessionState.IReq
                 }
 
 
-                string ecr_no2 = string.Empty;
-
                 for (int i = 0; i < pOSA10List.Count; i++)
                 {
-                    ecr_no2 = pOSA10List[i];
-
                     DataView dvECR_NO = new DataView();
                     dvECR_NO = dvRPT2TIME;
                     dvECR_NO.RowFilter = " comcode='" + COMNO + @"' AND ecr_no='" + pOSA10List[i] + @"'";
