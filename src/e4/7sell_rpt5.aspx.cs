@@ -299,7 +299,7 @@ public partial class UTL_RPT5 : System.Web.UI.Page, System.Web.SessionState.IReq
 
                 DataTable dt2 = dv2.ToTable();
 
-                List<string> pOSA10List = new List<string>();
+                List<string> ecrNoList = new List<string>();
                 
                 string currentecr_no = string.Empty;
 
@@ -312,7 +312,7 @@ public partial class UTL_RPT5 : System.Web.UI.Page, System.Web.SessionState.IReq
                             var ecr_no = row[col].ToString();
                             if (ecr_no != currentecr_no)
                             {
-                                pOSA10List.Add(ecr_no);
+                                ecrNoList.Add(ecr_no);
                                 currentecr_no = ecr_no;
                             }
                           
@@ -323,9 +323,9 @@ public partial class UTL_RPT5 : System.Web.UI.Page, System.Web.SessionState.IReq
                 string store_no = string.Empty;
                 string store_no_nm = string.Empty;
 
-                for (int i = 0; i < pOSA10List.Count; i++)
+                for (int i = 0; i < ecrNoList.Count; i++)
                 {
-                    store_no = pOSA10List[i];
+                    store_no = ecrNoList[i];
 
                     dblib.cPOS_NM_STORE pi = new dblib.cPOS_NM_STORE();
                     pi.MsgId = "";
@@ -337,7 +337,7 @@ public partial class UTL_RPT5 : System.Web.UI.Page, System.Web.SessionState.IReq
 
                     DataView dvECR_NO = new DataView();
                     dvECR_NO = dvRPT2TIME;
-                    dvECR_NO.RowFilter = " comcode='" + COMNO + @"' AND ecr_no='" + pOSA10List[i] + @"'";
+                    dvECR_NO.RowFilter = " comcode='" + COMNO + @"' AND ecr_no='" + ecrNoList[i] + @"'";
 
                     DataTable dtRPT2TIME = dvECR_NO.ToTable();
 
@@ -474,7 +474,7 @@ public partial class UTL_RPT5 : System.Web.UI.Page, System.Web.SessionState.IReq
 
                 DataTable dt2 = dv2.ToTable();
 
-                List<string> pOSA10List = new List<string>();
+                List<string> ecrNoList = new List<string>();
 
                 string currentecr_no = string.Empty;
 
@@ -487,7 +487,7 @@ public partial class UTL_RPT5 : System.Web.UI.Page, System.Web.SessionState.IReq
                             var ecr_no = row[col].ToString();
                             if (ecr_no != currentecr_no)
                             {
-                                pOSA10List.Add(ecr_no);
+                                ecrNoList.Add(ecr_no);
                                 currentecr_no = ecr_no;
                             }
 
@@ -496,11 +496,11 @@ public partial class UTL_RPT5 : System.Web.UI.Page, System.Web.SessionState.IReq
                 }
 
 
-                for (int i = 0; i < pOSA10List.Count; i++)
+                for (int i = 0; i < ecrNoList.Count; i++)
                 {
                     DataView dvECR_NO = new DataView();
                     dvECR_NO = dvRPT2TIME;
-                    dvECR_NO.RowFilter = " comcode='" + COMNO + @"' AND ecr_no='" + pOSA10List[i] + @"'";
+                    dvECR_NO.RowFilter = " comcode='" + COMNO + @"' AND ecr_no='" + ecrNoList[i] + @"'";
 
                     DataTable dtRPT2TIME = dvECR_NO.ToTable();
 
@@ -527,24 +527,24 @@ public partial class UTL_RPT5 : System.Web.UI.Page, System.Web.SessionState.IReq
                         }
                     }
 
-                    if (pOSA10List[i].Equals("99"))
-                        pOSA10List[i] = "所有門市彙總";
+                    if (ecrNoList[i].Equals("99"))
+                        ecrNoList[i] = "所有門市彙總";
                     else
-                        pOSA10List[i] = string.Format("{0}號收銀機", pOSA10List[i]);
+                        ecrNoList[i] = string.Format("{0}號收銀機", ecrNoList[i]);
 
                     if (KIND == "金額")
                     {
-                        DrawChart(WebChartControl1, pOSA10List[i], ViewType.Spline, dtRPT2TIME, "f_memo", "AMOUNT");
+                        DrawChart(WebChartControl1, ecrNoList[i], ViewType.Spline, dtRPT2TIME, "f_memo", "AMOUNT");
                         DrawChart(WebChartControl1, "日均", ViewType.Spline, dtRPT2TIME2, "f_memo", "AMOUNT");
                     }
                     else if (KIND == "客數")
                     {
-                        DrawChart(WebChartControl1, pOSA10List[i], ViewType.Spline, dtRPT2TIME, "f_memo", "QTY");
+                        DrawChart(WebChartControl1, ecrNoList[i], ViewType.Spline, dtRPT2TIME, "f_memo", "QTY");
                         DrawChart(WebChartControl1, "日均", ViewType.Spline, dtRPT2TIME2, "f_memo", "QTY");
                     }
                     else
                     {
-                        DrawChart(WebChartControl1, pOSA10List[i], ViewType.Spline, dtRPT2TIME, "f_memo", "AVG");
+                        DrawChart(WebChartControl1, ecrNoList[i], ViewType.Spline, dtRPT2TIME, "f_memo", "AVG");
                         DrawChart(WebChartControl1, "日均", ViewType.Spline, dtRPT2TIME2, "f_memo", "AVG");
                     }
                 }
